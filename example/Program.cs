@@ -126,7 +126,8 @@ public static class Commands
         printed = EngineHost.Events.Count;
         text.AppendLine($"[{EngineHost.ActiveScene}] экран:");
         foreach (ScreenItem item in EngineHost.Screen)
-            text.AppendLine($"  {item.Kind}{(item.Enabled ? "" : " (неактивна)")} ({item.Rect.x:0},{item.Rect.y:0}): {item.Text.Replace("\n", " / ")}");
+            text.AppendLine($"  {item.Kind}{(item.Enabled ? "" : " (неактивна)")} ({item.Rect.x:0},{item.Rect.y:0} {item.Rect.width:0}x{item.Rect.height:0}): {item.Text.Replace("\n", " / ")}");
+        if (GUIHost.Textures > 0) text.AppendLine($"  рисунков: {GUIHost.Textures}");
         var buttons = UnityEngine.Object.FindObjectsByType<UnityEngine.UI.Button>(FindObjectsInactive.Exclude, FindObjectsSortMode.None);
         if (buttons.Length > 0) text.AppendLine("  кнопки UI: " + string.Join(", ", buttons.Select(b => b.name)));
         return text.ToString();

@@ -395,7 +395,10 @@ namespace UnityEngine
             bool wasHeld = Held.Contains(key);
             Held.Add(key);
             Engine.Frame();
-            if (!wasHeld) Held.Remove(key);
+            if (wasHeld) return;
+            // A release frame, so that pressing the key again is a new press.
+            Held.Remove(key);
+            Engine.Frame();
         }
 
         public static IReadOnlyList<ScreenItem> Screen => GUIHost.Items;
