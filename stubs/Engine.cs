@@ -361,6 +361,8 @@ namespace UnityEngine
             Engine.toDestroy.Clear();
             Engine.pendingLoad = null;
             Engine.activeScene = 0;
+            Engine.activeSceneName = "";
+            GUIHost.BeginPass(EventType.Repaint, Vector2.zero);
             Time.time = Time.unscaledTime = 0f;
             Time.frameCount = 0;
             Held.Clear();
