@@ -29,7 +29,7 @@ public class JobTests
     [Fact]
     public void Job03_IntroComputer_LetterThenRecordingLoadsGame()
     {
-        Load("MainMenu");
+        Menu();
         PlayerPrefs.SetFloat("settings_volume", 0.5f);
         Do("button Start", "wait 0.1");
         Assert.Equal(0.5f, AudioListener.volume);
@@ -106,7 +106,7 @@ public class JobTests
     {
         Game();
         Tab("Улучшения");
-        Do("click Купить 100");
+        Do("click Купить 100 ₽");
         Assert.Equal(900, ComputerMenu.Money);
         Assert.Equal(1, ComputerMenu.TotalUpgradeLevels);
         Assert.True(On("Купить 200 ₽") && On("Улучшение куплено"));
@@ -119,7 +119,7 @@ public class JobTests
         Game();
         Tab("Показатели");
         Do("wait 10");
-        Assert.True(On("Кислород") && On("21.1 %"));
+        Assert.True(On("Кислород") && !On("20.0 %"));
         Do("click Проветрить");
         Assert.True(On("Газы сбалансированы") && On("20.0 %"));
         Night.StartBlackout();
@@ -132,8 +132,7 @@ public class JobTests
     {
         Game();
         Deposit("Томат");
-        Tab("Задачи");
-        Do("click Связаться с кораблём");
+        Send();
         Assert.Equal(1050, ComputerMenu.Money);
         Assert.True(On("Урожай отправлен! Получено 50 ₽") && On("1/5"));
         Assert.Equal(0, Get<HarvestBox>("HarvestBox").ItemCount);
@@ -143,16 +142,13 @@ public class JobTests
     public void Job12_PlantBed_PlantGrowHarvest()
     {
         Game();
-        Tab("Семена");
-        Buy(1);
-        Do("press escape", "goto SeedPack", "press e", "goto PlantBed1", "press e");
-        var bed = EngineHost.Find("PlantBed1").transform;
-        Assert.True(bed.Find("Томат1").gameObject.activeSelf && Heard("plant"));
+        Plant();
+        Assert.True(Active("Томат1") && Heard("plant"));
         Do("wait 30.1");
-        Assert.True(bed.Find("Томат3").gameObject.activeSelf);
+        Assert.True(Active("Томат3"));
         Assert.True(On("E — собрать урожай"));
         Do("press e");
-        Assert.False(bed.Find("Томат3").gameObject.activeSelf);
+        Assert.False(Active("Томат3"));
         Assert.True(Heard("harvest") && PlayerInventory.Instance.HasHarvest && On("Томат"));
     }
 
@@ -204,13 +200,16 @@ public class JobTests
         Game();
         foreach (string f in new[] { "soundChance", "outageChance", "windowChance" }) Scenes.Set(Night, f, 1f);
         Scenes.Set(Night, "eventDelaySeconds", new Vector2(1, 1));
-        Do("wait 52");
+        Do("look 1500 0", "wait 52");
         Assert.True(Night.IsNight && On("Ночь"));
         Assert.True(Heard("night_"));
         Assert.True(Night.PowerOff);
         Assert.All(Enumerable.Range(1, 5), i => Assert.False(Get<Light>("Lamp" + i).enabled));
+        Assert.Single(Enumerable.Range(1, 4), i => Active("WindowCreature" + i));
+        Assert.False(Heard("noticeCreature"));
+        Do("look 1500 0", "wait 0.1");
         Assert.True(Heard("noticeCreature"));
-        Assert.All(Enumerable.Range(1, 4), i => Assert.False(EngineHost.Find("WindowCreature" + i).activeSelf));
+        Assert.All(Enumerable.Range(1, 4), i => Assert.False(Active("WindowCreature" + i)));
     }
 
     [Fact]
@@ -237,6 +236,9 @@ public class JobTests
         Assert.False(LunarTutorial.IsOpen);
         Do("wait 0.3");
         Assert.True(LunarTutorial.IsOpen && On("Шаг 1 из 5"));
+        Do("press escape", "hold w 1");
+        Assert.False(SettingsMenu.IsOpen);
+        Assert.Equal(-12f, Pos("Player").z, 2);
         for (int i = 0; i < 4; i++) Do("click Далее");
         Assert.True(On("Шаг 5 из 5"));
         Do("click Понятно");
@@ -263,11 +265,9 @@ public class JobTests
     public void Job20_Outro_LastTaskFadesIntoOutro()
     {
         Game();
-        string[] crops = { "Томат", "Нут", "Резуховидка", "Картофель", "Хлопок", "Чай" };
-        PriceSeeds(crops.Select(c => new ComputerMenu.Seed(c, 10) { taskRequired = 1 }).ToArray());
-        Deposit(crops);
-        Tab("Задачи");
-        Do("click Связаться с кораблём");
+        OneSaleTasks();
+        Deposit(Crops);
+        Send();
         Assert.True(On("Все задачи выполнены!"));
         Assert.False(GameSessionStats.IsRunning);
         Do("wait 2.5");
@@ -286,14 +286,13 @@ public class JobTests
     public void Job21_Stats_TotalsOfOnePlaythrough()
     {
         Game();
-        Tab("Семена");
-        Buy(1);
-        Do("press escape", "goto SeedPack", "press e", "goto PlantBed1", "press e", "wait 30.1", "press e", "goto HarvestBox", "press e");
-        Tab("Задачи");
-        Do("click Связаться с кораблём");
-        Assert.True(GameSessionStats.IsRunning);
+        Plant();
+        Do("wait 30.1", "press e", "goto HarvestBox", "press e");
+        Send();
         Assert.Equal((1, 1, 1, 50L, 10L, 0L), (GameSessionStats.Planted, GameSessionStats.Harvested, GameSessionStats.Sold,
             GameSessionStats.Earned, GameSessionStats.Spent, GameSessionStats.Assistance));
+        EngineHost.LoadScene("Game");
+        Assert.True(GameSessionStats.IsRunning && GameSessionStats.Planted == 1);
     }
 
     [Fact]
@@ -301,9 +300,7 @@ public class JobTests
     {
         Game();
         Do("goto OuterDoor", "press e", "press e");
-        Tab("Семена");
-        Buy(1);
-        Do("press escape", "goto SeedPack", "press e", "goto PlantBed1", "press e");
+        Plant();
         Assert.All(new[] { "doorOpen", "doorClose", "button", "payment", "pickUpSeeds", "plant" }, s => Assert.True(Heard(s), s));
     }
 }

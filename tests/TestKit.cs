@@ -18,12 +18,19 @@ static class G
 
     public static void Menu() { Clean(); Commands.Start(); }
 
-    public static void Load(string scene) { Clean(); EngineHost.LoadScene(scene); EngineHost.Frame(); }
+    // Setup runs before the first frame.
+    public static void Load(string scene, System.Action setup = null)
+    {
+        Clean();
+        EngineHost.LoadScene(scene);
+        setup?.Invoke();
+        EngineHost.Frame();
+    }
 
     // Game scene with the tutorial clicked through (t ≈ 10 s).
-    public static void Game()
+    public static void Game(System.Action setup = null)
     {
-        Load("Game");
+        Load("Game", setup);
         EngineHost.Run(10.1f);
         for (int i = 0; i < 4; i++) Assert.True(EngineHost.ClickText("Далее"));
         Assert.True(EngineHost.ClickText("Понятно"));
@@ -35,11 +42,21 @@ static class G
     public static T Get<T>(string name) => EngineHost.Find(name).GetComponent<T>();
     public static ComputerMenu Pc => Get<ComputerMenu>("Computer");
     public static NightHorrorManager Night => NightHorrorManager.Instance;
+    public static bool Active(string name) => EngineHost.Find(name).activeSelf;
+    public static float Yaw(string name) { float y = EngineHost.Find(name).transform.localEulerAngles.y; return y > 180 ? y - 360 : y; }
     public static Vector3 Pos(string name) => EngineHost.Find(name).transform.position;
 
     // Opens the computer on a tab.
     public static void Tab(string tab) => Do("goto Computer", "press e", "click " + tab);
     public static void Buy(int n) => Do("click Купить " + n);
+
+    // Buys a tomato pack and plants it in PlantBed1.
+    public static void Plant()
+    {
+        Tab("Семена");
+        Buy(1);
+        Do("press escape", "goto SeedPack", "press e", "goto PlantBed1", "press e");
+    }
 
     // A harvest pack lying in the module, picked up.
     public static void Crop(string name)
@@ -59,4 +76,10 @@ static class G
     }
 
     public static void PriceSeeds(params ComputerMenu.Seed[] seeds) => Scenes.Set(Pc, "seeds", seeds);
+
+    public static readonly string[] Crops = { "Томат", "Нут", "Резуховидка", "Картофель", "Хлопок", "Чай" };
+
+    // Each of the six tasks needs one sale.
+    public static void OneSaleTasks() => PriceSeeds(Crops.Select(c => new ComputerMenu.Seed(c, 10) { taskRequired = 1 }).ToArray());
+    public static void Send() { Tab("Задачи"); Do("click Связаться с кораблём"); }
 }
