@@ -73,7 +73,6 @@ namespace UnityEngine
 
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public GameObject gameObject => this;
         public SceneManagement.Scene scene => Engine.SceneOf(this);
         public void SetActive(bool value) => Engine.SetActive(this, value);
@@ -150,9 +149,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, routine);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -205,7 +201,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p) => Vector3.Scale(Inverse(lossyScale), Quaternion.Inverse(rotation) * (p - position));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public bool IsChildOf(Transform other) => other != null && (this == other || (parentTransform != null && parentTransform.IsChildOf(other)));
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
@@ -218,7 +213,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRot = localRot * Quaternion.Euler(eulers);
             else rotation = Quaternion.Euler(eulers) * rotation;
         }
-        public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
 
         internal void CopyPose(Transform from)
         {

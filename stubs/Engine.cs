@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> toDestroy = new List<Object>();
         internal static readonly Dictionary<string, Action> buildList = new Dictionary<string, Action>();
-        internal static readonly List<string> buildOrder = new List<string>();
         internal static readonly HashSet<int> prefabs = new HashSet<int>();
         internal static string pendingLoad;
         internal static int deferring, nextId, nextScene = 1, activeScene;
@@ -234,11 +233,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine only)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner && (only == null || c == only))) co.done = true;
-        }
-
         private static void Step(Coroutine co)
         {
             co.steppedFrame = Time.frameCount;
@@ -345,11 +339,7 @@ namespace UnityEngine
         public static bool QuitRequested;
 
         public static void Record(string kind, string text) => Events.Add(kind + ": " + text);
-        public static void Register(string sceneName, Action build)
-        {
-            Engine.buildList[sceneName] = build;
-            if (!Engine.buildOrder.Contains(sceneName)) Engine.buildOrder.Add(sceneName);
-        }
+        public static void Register(string sceneName, Action build) => Engine.buildList[sceneName] = build;
 
         // Ends every object and clears the time, input, records and saved settings.
         public static void Reset()
@@ -441,7 +431,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => deltaTime;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
@@ -470,9 +459,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static void SetFloat(string key, float value) => values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
         public static void Save() { }
         public static void DeleteAll() => values.Clear();
     }
@@ -497,8 +483,6 @@ namespace UnityEngine.SceneManagement
         private readonly int handle;
         public string name { get; }
         internal Scene(int handle, string name) { this.handle = handle; this.name = name; }
-        public bool IsValid() => handle > 0;
-        public int buildIndex => Engine.buildOrder.IndexOf(name);
         public bool Equals(Scene other) => handle == other.handle;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => handle;
@@ -524,7 +508,6 @@ namespace UnityEngine.InputSystem
         private bool now, before;
         public bool isPressed => now;
         public bool wasPressedThisFrame => now && !before;
-        public bool wasReleasedThisFrame => before && !now;
         internal void Set(bool pressed) { before = now; now = pressed; }
     }
     public class KeyControl : ButtonControl { }
@@ -579,7 +562,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToList()) call();

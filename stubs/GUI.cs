@@ -58,13 +58,6 @@ namespace UnityEngine
         }
 
         // Coordinates outside the texture are clamped to its edge.
-        public Color GetPixel(int x, int y)
-        {
-            if (pixels.Length == 0) return default(Color);
-            x = Math.Clamp(x, 0, width - 1);
-            y = Math.Clamp(y, 0, height - 1);
-            return pixels[y * width + x];
-        }
 
         public void SetPixels32(Color32[] colors)
         {
@@ -77,16 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public Color32[] GetPixels32()
-        {
-            var result = new Color32[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                Color c = pixels[i];
-                result[i] = new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-            }
-            return result;
-        }
 
         static byte ToByte(float v) => (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
 
@@ -103,8 +86,6 @@ namespace UnityEngine
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom)
         { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
         internal RectOffset Copy() => new RectOffset(left, right, top, bottom);
     }
 

@@ -128,7 +128,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int AllLayers = -1;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -201,8 +200,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float aspect => (float)Screen.width / Screen.height;
 
         public static Camera main
@@ -449,16 +446,6 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public float remainingDistance
-        {
-            get
-            {
-                if (!hasTarget) return 0f;
-                Vector3 p = transform.position;
-                Vector3 d = new Vector3(target.x - p.x, 0f, target.z - p.z);
-                return d.magnitude;
-            }
-        }
 
         void OnDisable() { hasTarget = false; }
 
