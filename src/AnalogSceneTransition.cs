@@ -61,7 +61,7 @@ public class AnalogSceneTransition : MonoBehaviour
         float black = 1f - Mathf.Clamp01(elapsed / fadeInDuration);
         if (black > 0f)
         {
-            Fill(new Rect(0, 0, 1000, 700), new Color(0f, 0f, 0f, black));
+            RetroIntroComputer.Fill(new Rect(0, 0, 1000, 700), new Color(0f, 0f, 0f, black));
         }
 
         // The distortion weakens from full to none over its duration.
@@ -74,23 +74,16 @@ public class AnalogSceneTransition : MonoBehaviour
             for (int i = 0; i < bars; i++)
             {
                 float value = (float)random.NextDouble();
-                Fill(new Rect(random.Next(0, 990), random.Next(0, 690), random.Next(4, 55), random.Next(1, 5)),
+                RetroIntroComputer.Fill(new Rect(random.Next(0, 990), random.Next(0, 690), random.Next(4, 55), random.Next(1, 5)),
                     new Color(value, value, value, noiseAlpha));
             }
             for (int y = 0; y < 700; y += 5)
             {
-                Fill(new Rect(0, y, 1000, 1), new Color(0f, 0f, 0f, 0.2f * distortion));
+                RetroIntroComputer.Fill(new Rect(0, y, 1000, 1), new Color(0f, 0f, 0f, 0.2f * distortion));
             }
         }
 
         GUI.matrix = oldMatrix;
         GUI.color = oldColor;
-    }
-
-    private static void Fill(Rect r, Color c)
-    {
-        var backup = GUI.color; GUI.color = c;
-        GUI.DrawTexture(r, Texture2D.whiteTexture);
-        GUI.color = backup;
     }
 }

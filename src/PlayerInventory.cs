@@ -330,7 +330,7 @@ public class PlayerInventory : MonoBehaviour
     /// Rounded rectangle with an antialiased corner: alpha fades over about one pixel where the
     /// distance to the clamped centre passes the radius.
     /// </summary>
-    private Texture2D Rounded(
+    internal static Texture2D Rounded(
         int width,
         int height,
         float radius,

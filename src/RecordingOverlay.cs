@@ -83,7 +83,7 @@ public class RecordingOverlay : MonoBehaviour
                     top + (float)random.NextDouble() * height,
                     random.Next(4, 55),
                     random.Next(1, 5));
-                Fill(bar, new Color(value, value, value, maxNoiseAlpha * threat));
+                RetroIntroComputer.Fill(bar, new Color(value, value, value, maxNoiseAlpha * threat));
             }
         }
 
@@ -92,14 +92,5 @@ public class RecordingOverlay : MonoBehaviour
         GUI.matrix = oldMatrix;
         GUI.color = oldColor;
         GUI.contentColor = oldContent;
-    }
-
-    private static void Fill(Rect r, Color c)
-    {
-        // Drawing is restricted to Repaint events, so layout and input passes skip it.
-        if (Event.current.type != EventType.Repaint) return;
-        var backup = GUI.color; GUI.color = c;
-        GUI.DrawTexture(r, Texture2D.whiteTexture);
-        GUI.color = backup;
     }
 }

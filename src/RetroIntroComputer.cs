@@ -225,7 +225,7 @@ public class RetroIntroComputer : MonoBehaviour
         GUI.Label(new Rect(130, 560, 700, 32), status, small);
     }
 
-    private static void Fill(Rect r, Color c)
+    internal static void Fill(Rect r, Color c)
     {
         // Drawing is restricted to Repaint events, so layout and input passes skip it.
         if (Event.current.type != EventType.Repaint) return;

@@ -25,7 +25,7 @@ public static class RoundedUI
         }
 
         style = new GUIStyle(GUI.skin.box);
-        style.normal.background = Rounded(TextureSize, TextureSize, Radius, color);
+        style.normal.background = PlayerInventory.Rounded(TextureSize, TextureSize, Radius, color);
         style.border = new RectOffset(Border, Border, Border, Border);
         styles[color] = style;
         return style;
@@ -34,33 +34,5 @@ public static class RoundedUI
     public static void Draw(Rect rect, Color color)
     {
         GUI.Box(rect, GUIContent.none, Style(color));
-    }
-
-    /// <summary>
-    /// Same rounding as PlayerInventory: alpha fades over about one pixel where the distance to
-    /// the clamped centre passes the radius.
-    /// </summary>
-    private static Texture2D Rounded(int width, int height, float radius, Color color)
-    {
-        Texture2D texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
-
-        for (int y = 0; y < height; y++)
-        {
-            for (int x = 0; x < width; x++)
-            {
-                // Clamping to the inner rectangle makes distance zero everywhere except in the
-                // four corner areas.
-                float cx = Mathf.Clamp(x + 0.5f, radius, width - radius);
-                float cy = Mathf.Clamp(y + 0.5f, radius, height - radius);
-                float distance = Vector2.Distance(new Vector2(x + 0.5f, y + 0.5f), new Vector2(cx, cy));
-
-                Color pixel = color;
-                pixel.a *= Mathf.Clamp01(radius + 0.5f - distance);
-                texture.SetPixel(x, y, pixel);
-            }
-        }
-
-        texture.Apply();
-        return texture;
     }
 }
