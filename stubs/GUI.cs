@@ -57,8 +57,6 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
         }
 
-        // Coordinates outside the texture are clamped to its edge.
-
         public void SetPixels32(Color32[] colors)
         {
             if (colors == null) throw new ArgumentNullException(nameof(colors));
@@ -70,8 +68,6 @@ namespace UnityEngine
             }
         }
 
-
-        static byte ToByte(float v) => (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
 
         // Pixels are only kept in memory, so there is nothing to upload.
         public void Apply() { }
@@ -106,15 +102,13 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        static GUIStyle noneStyle;
-
         public int fontSize;
         public FontStyle fontStyle;
         public TextAnchor alignment;
         public bool wordWrap;
         public Font font;
         public Vector2 contentOffset;
-        public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset();
+        public RectOffset padding = new RectOffset(), border = new RectOffset();
         public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(),
             active = new GUIStyleState(), focused = new GUIStyleState(),
             onNormal = new GUIStyleState(), onHover = new GUIStyleState(),
@@ -129,7 +123,6 @@ namespace UnityEngine
             fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
             wordWrap = other.wordWrap; font = other.font; contentOffset = other.contentOffset;
             padding = other.padding?.Copy() ?? new RectOffset();
-            margin = other.margin?.Copy() ?? new RectOffset();
             border = other.border?.Copy() ?? new RectOffset();
             normal = CopyState(other.normal); hover = CopyState(other.hover);
             active = CopyState(other.active); focused = CopyState(other.focused);
@@ -138,8 +131,6 @@ namespace UnityEngine
         }
 
         static GUIStyleState CopyState(GUIStyleState s) => s?.Copy() ?? new GUIStyleState();
-
-        public static GUIStyle none => noneStyle ?? (noneStyle = new GUIStyle());
 
         // A plain estimate: lines of fontSize * 1.2, characters about 0.55 * fontSize wide,
         // wrapped by character count when wordWrap is on; padding added.
@@ -161,13 +152,11 @@ namespace UnityEngine
         public GUIStyle label = Make(TextAnchor.UpperLeft, true, new RectOffset(2, 2, 1, 2));
         public GUIStyle button = Make(TextAnchor.MiddleCenter, false, new RectOffset(6, 6, 3, 3));
         public GUIStyle box = Make(TextAnchor.UpperCenter, false, new RectOffset(4, 4, 4, 4));
-        public GUIStyle window = Make(TextAnchor.UpperCenter, false, new RectOffset(8, 8, 20, 8));
-        public GUIStyle verticalScrollbar = new GUIStyle(), verticalScrollbarThumb = new GUIStyle(),
-            horizontalSlider = new GUIStyle(), horizontalSliderThumb = new GUIStyle();
+        public GUIStyle verticalScrollbar = new GUIStyle(), verticalScrollbarThumb = new GUIStyle();
 
         static GUIStyle Make(TextAnchor anchor, bool wrap, RectOffset padding)
         {
-            var s = new GUIStyle { alignment = anchor, wordWrap = wrap, padding = padding, margin = new RectOffset(4, 4, 2, 2) };
+            var s = new GUIStyle { alignment = anchor, wordWrap = wrap, padding = padding };
             s.normal.textColor = s.hover.textColor = s.active.textColor = s.focused.textColor = new Color(0.9f, 0.9f, 0.9f, 1f);
             return s;
         }
@@ -227,7 +216,6 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static Color color { get; set; } = Color.white;
         public static Color contentColor { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
         public static int depth { get; set; }
 
@@ -240,7 +228,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             matrix = Matrix4x4.identity;
-            color = contentColor = backgroundColor = Color.white;
+            color = contentColor = Color.white;
             enabled = true;
             currentSkin = null;
             clips.Clear();

@@ -129,10 +129,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~4;
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction).Count > 0;
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -228,8 +224,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
-        public float range { get; set; } = 10f;
         public LightType type { get; set; } = LightType.Point;
     }
 
@@ -320,23 +314,8 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            var clip = new AudioClip
-            {
-                samples = lengthSamples,
-                channels = channels,
-                frequency = frequency,
-                length = frequency > 0 ? (float)lengthSamples / frequency : 0f
-            };
-            clip.name = name;
-            return clip;
-        }
+            => new AudioClip { name = name };
     }
 
     public class AudioListener : Behaviour
@@ -350,7 +329,6 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get => vol; set => vol = Mathf.Clamp01(value); }
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
@@ -427,16 +405,9 @@ namespace UnityEngine.AI
         public float height { get; set; } = 2f;
         public float speed { get; set; } = 3.5f;
         public float stoppingDistance { get; set; }
-        public bool isStopped { get; set; }
 
         public bool isOnNavMesh =>
             enabled && gameObject.activeInHierarchy && Mathf.Abs(transform.position.y) <= 0.01f;
-
-        public Vector3 destination
-        {
-            get => hasTarget ? target : transform.position;
-            set => SetDestination(value);
-        }
 
         public bool SetDestination(Vector3 target)
         {
@@ -452,7 +423,7 @@ namespace UnityEngine.AI
         // Walks on the plane toward the destination, facing the way it moves.
         void Update()
         {
-            if (!hasTarget || isStopped || !isOnNavMesh) return;
+            if (!hasTarget || !isOnNavMesh) return;
             Vector3 p = transform.position;
             Vector3 to = new Vector3(target.x - p.x, 0f, target.z - p.z);
             float dist = to.magnitude;
