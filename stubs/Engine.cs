@@ -271,7 +271,7 @@ namespace UnityEngine
         private static void Each(string message, Func<Behaviour, bool> when = null)
         {
             foreach (Component c in Ordered().ToList())
-                if (c is Behaviour b && !c.destroyed && Live(c) && b.isActiveAndEnabled && (when == null || when(b)))
+                if (c is Behaviour b && Live(c) && b.isActiveAndEnabled && (when == null || when(b)))
                     Send(c, message);
         }
 
@@ -323,7 +323,7 @@ namespace UnityEngine
             deferring++;
             try { buildList[name](); }
             finally { deferring--; }
-            Refresh(Ordered().Where(c => c.gameObject.sceneHandle == activeScene || c.gameObject.transform.root.gameObject.sceneHandle == activeScene));
+            Refresh(Ordered().Where(c => c.gameObject.transform.root.gameObject.sceneHandle == activeScene));
         }
     }
 
