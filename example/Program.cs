@@ -55,6 +55,7 @@ public static class Commands
                     EngineHost.Frame();
                 }
                 break;
+            case "scroll": EngineHost.Scroll(Number(words[1]), Number(words[2]), Number(words[3])); break;
             case "goto": GoTo(rest); break;
             case "show": Console.WriteLine(Show(rest)); break;
             case "quit": return false;
@@ -138,6 +139,7 @@ public static class Commands
         Console.OutputEncoding = Encoding.UTF8;
         int seedAt = Array.IndexOf(args, "--seed");
         if (seedAt >= 0 && seedAt + 1 < args.Length) UnityEngine.Random.InitState(int.Parse(args[seedAt + 1]));
+        EngineHost.PrefsFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program", "prefs");
         Start();
         Console.Write(Report());
         string line;

@@ -4,6 +4,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -289,8 +291,9 @@ namespace UnityEngine
             TickCoroutines();
             Each("LateUpdate", b => b.started);
             if (EngineHost.Click.HasValue) GuiPass(EventType.MouseDown, EngineHost.Click.Value);
+            if (EngineHost.Wheel.HasValue) GuiPass(EventType.ScrollWheel, EngineHost.Wheel.Value, new Vector2(0f, EngineHost.WheelLines));
             GuiPass(EventType.Repaint, EngineHost.Click ?? Vector2.zero);
-            EngineHost.Click = null;
+            EngineHost.Click = EngineHost.Wheel = null;
             while (toDestroy.Count > 0)
             {
                 Object target = toDestroy[0];
@@ -300,9 +303,9 @@ namespace UnityEngine
             if (pendingLoad != null) LoadNow();
         }
 
-        private static void GuiPass(EventType type, Vector2 point)
+        private static void GuiPass(EventType type, Vector2 point, Vector2 delta = default(Vector2))
         {
-            GUIHost.BeginPass(type, point);
+            GUIHost.BeginPass(type, point, delta);
             Each("OnGUI", b =>
             {
                 GUIHost.BeforeOnGUI();
@@ -336,6 +339,10 @@ namespace UnityEngine
         public static Vector2 MouseDelta;
         public static bool MouseClick;
         public static Vector2? Click;
+        internal static Vector2? Wheel;
+        internal static float WheelLines;
+        // The file PlayerPrefs are saved to and loaded from; with none, they stay in memory.
+        public static string PrefsFile;
         public static bool QuitRequested;
 
         public static void Record(string kind, string text) => Events.Add(kind + ": " + text);
@@ -358,7 +365,7 @@ namespace UnityEngine
             Held.Clear();
             MouseDelta = Vector2.zero;
             MouseClick = false;
-            Click = null;
+            Click = Wheel = null;
             QuitRequested = false;
             Events.Clear();
             PlayerPrefs.DeleteAll();
@@ -412,6 +419,14 @@ namespace UnityEngine
             Engine.Frame();
         }
 
+        // Turns the mouse wheel by that many lines (positive scrolls down) at a screen point.
+        public static void Scroll(float x, float y, float lines)
+        {
+            Wheel = new Vector2(x, y);
+            WheelLines = lines;
+            Engine.Frame();
+        }
+
         // Every object of the loaded scenes with that name, inactive ones too.
         public static GameObject Find(string objectName)
             => Engine.objects.FirstOrDefault(g => !g.destroyed && g.name == objectName && g.transform.root.gameObject.sceneHandle != Engine.PrefabScene);
@@ -454,13 +469,42 @@ namespace UnityEngine
         }
     }
 
+    // Kept as "key<tab>value" lines in the host's PrefsFile; the first use after the start loads it.
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static void Save() { }
-        public static void DeleteAll() => values.Clear();
+        private static readonly Dictionary<string, float> values = new Dictionary<string, float>();
+        private static bool loaded;
+
+        private static Dictionary<string, float> Values
+        {
+            get
+            {
+                if (loaded) return values;
+                loaded = true;
+                if (EngineHost.PrefsFile == null || !File.Exists(EngineHost.PrefsFile)) return values;
+                foreach (string line in File.ReadAllLines(EngineHost.PrefsFile))
+                {
+                    int tab = line.LastIndexOf('\t');
+                    if (tab > 0 && float.TryParse(line.Substring(tab + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
+                        values[line.Substring(0, tab)] = v;
+                }
+                return values;
+            }
+        }
+
+        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out float v) ? v : defaultValue;
+        public static void SetFloat(string key, float value) => Values[key] = value;
+        public static void Save()
+        {
+            if (EngineHost.PrefsFile == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(EngineHost.PrefsFile)));
+            File.WriteAllLines(EngineHost.PrefsFile, Values.Select(kv => kv.Key + "\t" + kv.Value.ToString("R", CultureInfo.InvariantCulture)));
+        }
+        public static void DeleteAll()
+        {
+            values.Clear();
+            loaded = true;
+        }
     }
 
     public static class Cursor

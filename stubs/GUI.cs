@@ -167,6 +167,7 @@ namespace UnityEngine
         public static Event current { get; set; } = new Event();
         public EventType type { get; set; } = EventType.Layout;
         public Vector2 mousePosition { get; set; }
+        public Vector2 delta { get; set; }
         public void Use() { type = EventType.Used; }
     }
 
@@ -187,9 +188,9 @@ namespace UnityEngine
         public static int Textures { get; internal set; }
 
         // Starts one pass over all OnGUI methods; a Repaint pass starts a new record.
-        public static void BeginPass(EventType type, Vector2 screenPoint)
+        public static void BeginPass(EventType type, Vector2 screenPoint, Vector2 delta = default(Vector2))
         {
-            Event.current = new Event { type = type, mousePosition = screenPoint };
+            Event.current = new Event { type = type, mousePosition = screenPoint, delta = delta };
             if (type == EventType.Repaint)
             {
                 Items = new List<ScreenItem>();
@@ -281,10 +282,17 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) =>
             BeginScrollView(position, scrollPosition, viewRect, false, false);
 
-        // No dragging or scrollbars: the content is only offset by -scrollPosition.
+        // No dragging or scrollbars: the content is offset by -scrollPosition, and a ScrollWheel
+        // event over the visible area moves it down by 20 points a line (up for negative lines).
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect,
             bool alwaysShowHorizontal, bool alwaysShowVertical)
         {
+            Event e = Event.current;
+            if (e != null && e.type == EventType.ScrollWheel && ToLocal(e.mousePosition, out Vector2 p) && Inside(position, p.x, p.y))
+            {
+                scrollPosition.y = Math.Clamp(scrollPosition.y + e.delta.y * 20f, 0f, Math.Max(0f, viewRect.height - position.height));
+                e.Use();
+            }
             Push(position, scrollPosition.x + viewRect.x, scrollPosition.y + viewRect.y);
             return scrollPosition;
         }
@@ -305,9 +313,17 @@ namespace UnityEngine
             if (clips.Count > 0) clips.RemoveAt(clips.Count - 1);
         }
 
+        // A text wholly outside the visible area of the open groups and scroll views is not recorded.
         static void Draw(string kind, Rect position, string text)
         {
-            if (Repainting && !string.IsNullOrEmpty(text)) GUIHost.Record(kind, text, ToScreen(position), enabled);
+            if (!Repainting || string.IsNullOrEmpty(text)) return;
+            if (clips.Count > 0)
+            {
+                Clip c = clips[clips.Count - 1];
+                Rect seen = Intersect(c.area, new Rect(position.x + c.ox, position.y + c.oy, position.width, position.height));
+                if (seen.width <= 0f || seen.height <= 0f) return;
+            }
+            GUIHost.Record(kind, text, ToScreen(position), enabled);
         }
 
         // True (and the event used) when this MouseDown pass's click lands on the rectangle.

@@ -99,6 +99,11 @@ public class JobTests
         Do("wait 1");
         Assert.NotEqual(first, pack.position);
         Assert.InRange(Vector3.Distance(pack.position, Pos("DeliveryPoint")), 0.4f, 1.5f);
+        Assert.False(On("Чай"));
+        Do("scroll 900 700 3");
+        Assert.True(On("Чай") && !On("Томат"));
+        Buy(5);
+        Assert.Equal(940, ComputerMenu.Money);
     }
 
     [Fact]
