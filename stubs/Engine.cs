@@ -291,9 +291,10 @@ namespace UnityEngine
             TickCoroutines();
             Each("LateUpdate", b => b.started);
             if (EngineHost.Click.HasValue) GuiPass(EventType.MouseDown, EngineHost.Click.Value);
-            if (EngineHost.Wheel.HasValue) GuiPass(EventType.ScrollWheel, EngineHost.Wheel.Value, new Vector2(0f, EngineHost.WheelLines));
+            if (EngineHost.Wheel.HasValue) GuiPass(EventType.ScrollWheel, EngineHost.Wheel.Value.point, new Vector2(0f, EngineHost.Wheel.Value.lines));
             GuiPass(EventType.Repaint, EngineHost.Click ?? Vector2.zero);
-            EngineHost.Click = EngineHost.Wheel = null;
+            EngineHost.Click = null;
+            EngineHost.Wheel = null;
             while (toDestroy.Count > 0)
             {
                 Object target = toDestroy[0];
@@ -339,8 +340,7 @@ namespace UnityEngine
         public static Vector2 MouseDelta;
         public static bool MouseClick;
         public static Vector2? Click;
-        internal static Vector2? Wheel;
-        internal static float WheelLines;
+        internal static (Vector2 point, float lines)? Wheel;
         // The file PlayerPrefs are saved to and loaded from; with none, they stay in memory.
         public static string PrefsFile;
         public static bool QuitRequested;
@@ -365,7 +365,8 @@ namespace UnityEngine
             Held.Clear();
             MouseDelta = Vector2.zero;
             MouseClick = false;
-            Click = Wheel = null;
+            Click = null;
+            Wheel = null;
             QuitRequested = false;
             Events.Clear();
             PlayerPrefs.DeleteAll();
@@ -422,8 +423,7 @@ namespace UnityEngine
         // Turns the mouse wheel by that many lines (positive scrolls down) at a screen point.
         public static void Scroll(float x, float y, float lines)
         {
-            Wheel = new Vector2(x, y);
-            WheelLines = lines;
+            Wheel = (new Vector2(x, y), lines);
             Engine.Frame();
         }
 
