@@ -37,7 +37,7 @@ public class AirlockDoor : MonoBehaviour
 
     public string GetPrompt()
     {
-        if (otherDoor == null)
+        if (otherDoor == null || otherDoor == this)
             return "Назначьте вторую дверь шлюза";
 
         if (!wantsOpen && otherDoor.IsBlockingOther)

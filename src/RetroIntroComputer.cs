@@ -212,14 +212,18 @@ public class RetroIntroComputer : MonoBehaviour
         GUI.enabled = enabled;
 
         Fill(new Rect(126, 112, 758, 440), Color.white);
-        new GUIStyle(GUI.skin.verticalScrollbar).normal.background = track;
-        new GUIStyle(GUI.skin.verticalScrollbarThumb).normal.background = thumb;
+        // Coloured copies of the skin's scrollbar styles stand in while the scroll view is drawn;
+        // the skin's own are put back after it, so other screens keep the default look.
+        GUIStyle bar = GUI.skin.verticalScrollbar, barThumb = GUI.skin.verticalScrollbarThumb;
+        (GUI.skin.verticalScrollbar = new GUIStyle(bar)).normal.background = track;
+        (GUI.skin.verticalScrollbarThumb = new GUIStyle(barThumb)).normal.background = thumb;
         // The content is at least 420 tall so a short letter still fills the view. The width of
         // 700 matches the label, so the measured height fits the wrapped text.
         float contentHeight = Mathf.Max(420, text.CalcHeight(new GUIContent(letterText), 700) + 24);
         letterScroll = GUI.BeginScrollView(new Rect(130, 116, 750, 432), letterScroll, new Rect(0, 0, 716, contentHeight), false, true);
         GUI.Label(new Rect(10, 10, 700, contentHeight - 20), letterText, text);
         GUI.EndScrollView();
+        GUI.skin.verticalScrollbar = bar; GUI.skin.verticalScrollbarThumb = barThumb;
         string status = canClose ? "Можно закрыть письмо" : "Закрыть можно через " +
             Mathf.CeilToInt(firstCloseDelay - (Time.unscaledTime - letterOpenedAt)) + " сек.";
         GUI.Label(new Rect(130, 560, 700, 32), status, small);
