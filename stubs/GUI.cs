@@ -282,16 +282,12 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) =>
             BeginScrollView(position, scrollPosition, viewRect, false, false);
 
-        // No dragging: the content is offset by -scrollPosition, and a ScrollWheel event over the
-        // visible area moves it down by 20 points a line (up for negative lines). A shown vertical
-        // scrollbar draws the skin's track and thumb textures, where they have one.
+        // No dragging or scrollbars: the content is offset by -scrollPosition, and a ScrollWheel
+        // event over the visible area moves it down by 20 points a line (up for negative lines).
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect,
             bool alwaysShowHorizontal, bool alwaysShowVertical)
         {
             Event e = Event.current;
-            if (Repainting && (alwaysShowVertical || viewRect.height > position.height))
-                foreach (GUIStyle bar in new[] { skin.verticalScrollbar, skin.verticalScrollbarThumb })
-                    if (bar?.normal?.background != null) GUIHost.Textures++;
             if (e != null && e.type == EventType.ScrollWheel && ToLocal(e.mousePosition, out Vector2 p) && Inside(position, p.x, p.y))
             {
                 scrollPosition.y = Math.Clamp(scrollPosition.y + e.delta.y * 20f, 0f, Math.Max(0f, viewRect.height - position.height));

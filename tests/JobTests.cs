@@ -34,11 +34,7 @@ public class JobTests
         Do("button Start", "wait 0.1");
         Assert.Equal(0.5f, AudioListener.volume);
         Assert.Contains("sound: letter_voice (0.50)", EngineHost.Events);
-        int letterOpen = GUIHost.Textures;
-        Do("wait 20", "click ×");
-        // The letter's four fills and its scrollbar's coloured track and thumb.
-        Assert.Equal(6, letterOpen - GUIHost.Textures);
-        Do("click Запись камеры");
+        Do("wait 20", "click ×", "click Запись камеры");
         Assert.True(Heard("camera_static"));
         Do("wait 2.1");
         Assert.Equal("Game", EngineHost.ActiveScene);

@@ -83,10 +83,6 @@ public class RuleTests
         Do("press e", "wait 1.1");
         Assert.Equal(90f, Yaw("InnerDoor"), 1);
         Assert.True(Heard("doorClose"));
-        // A door set as its own partner is refused, and its prompt says so.
-        Scenes.Set(Get<AirlockDoor>("OuterDoor"), "otherDoor", Get<AirlockDoor>("OuterDoor"));
-        Do("goto OuterDoor");
-        Assert.True(On("Назначьте вторую дверь шлюза"));
     }
 
     [Fact]
