@@ -35,7 +35,7 @@ public class RetroIntroComputer : MonoBehaviour
     private float letterOpenedAt, staticStartedAt;
     private string error = "";
     private Vector2 letterScroll;
-    private GUIStyle desktopIcon, header, text, small, close, windowButton;
+    private GUIStyle desktopIcon, header, text, small, close, windowButton, scrollbar, scrollbarThumb;
     private Texture2D track, thumb;
 
     private void Start()
@@ -126,6 +126,8 @@ public class RetroIntroComputer : MonoBehaviour
         if (pixelFont) foreach (var s in new[] { text, small, header, desktopIcon, windowButton, close }) s.font = pixelFont;
         track = Solid(new Color(.8f, .82f, .85f));
         thumb = Solid(new Color(.35f, .45f, .6f));
+        (scrollbar = new GUIStyle(GUI.skin.verticalScrollbar)).normal.background = track;
+        (scrollbarThumb = new GUIStyle(GUI.skin.verticalScrollbarThumb)).normal.background = thumb;
     }
 
     private void OnGUI()
@@ -212,11 +214,10 @@ public class RetroIntroComputer : MonoBehaviour
         GUI.enabled = enabled;
 
         Fill(new Rect(126, 112, 758, 440), Color.white);
-        // Coloured copies of the skin's scrollbar styles stand in while the scroll view is drawn;
+        // The coloured scrollbar styles stand in for the skin's while the scroll view is drawn;
         // the skin's own are put back after it, so other screens keep the default look.
         GUIStyle bar = GUI.skin.verticalScrollbar, barThumb = GUI.skin.verticalScrollbarThumb;
-        (GUI.skin.verticalScrollbar = new GUIStyle(bar)).normal.background = track;
-        (GUI.skin.verticalScrollbarThumb = new GUIStyle(barThumb)).normal.background = thumb;
+        GUI.skin.verticalScrollbar = scrollbar; GUI.skin.verticalScrollbarThumb = scrollbarThumb;
         // The content is at least 420 tall so a short letter still fills the view. The width of
         // 700 matches the label, so the measured height fits the wrapped text.
         float contentHeight = Mathf.Max(420, text.CalcHeight(new GUIContent(letterText), 700) + 24);
