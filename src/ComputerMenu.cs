@@ -251,7 +251,7 @@ public class ComputerMenu : MonoBehaviour
         circleTex.Apply();
     }
 
-    bool SoundButton(Rect rect, string caption, GUIStyle style)
+    internal static bool SoundButton(Rect rect, string caption, GUIStyle style)
     {
         if (!GUI.Button(rect, caption, style)) return false;
         GameAudio.PlayEffect(GameAudio.Effect.Button);

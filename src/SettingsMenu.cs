@@ -129,17 +129,6 @@ public class SettingsMenu : MonoBehaviour
         }
     }
 
-    private bool SoundButton(Rect rect, string caption)
-    {
-        if (!GUI.Button(rect, caption, button))
-        {
-            return false;
-        }
-
-        GameAudio.PlayEffect(GameAudio.Effect.Button);
-        return true;
-    }
-
     private void OnGUI()
     {
         if (!IsOpen)
@@ -182,7 +171,7 @@ public class SettingsMenu : MonoBehaviour
             player.MouseSensitivity = GUI.HorizontalSlider(new Rect(250, 348, 400, 20), player.MouseSensitivity, 0.001f, 1.5f);
         }
 
-        if (SoundButton(new Rect(350, 430, 200, 48), "Закрыть"))
+        if (ComputerMenu.SoundButton(new Rect(350, 430, 200, 48), "Закрыть", button))
         {
             Close();
         }
