@@ -258,7 +258,7 @@ public class JobTests
         Do("press escape");
         Assert.True(SettingsMenu.IsOpen && On("НАСТРОЙКИ"));
         Rect slider = EngineHost.Screen.First(i => i.Kind == "slider").Rect;
-        EngineHost.ClickAt(slider.x + slider.width / 2, slider.center.y);
+        EngineHost.ClickAt(slider.center.x, slider.center.y);
         Assert.Equal(0.5f, PlayerPrefs.GetFloat("settings_volume"), 2);
         Assert.Equal(0.5f, AudioListener.volume, 2);
         Assert.True(On("Громкость: 50 %"));
@@ -271,7 +271,7 @@ public class JobTests
     {
         Game();
         OneSaleTasks();
-        Deposit(Crops);
+        Deposit(Scenes.Crops);
         Send();
         Assert.True(On("Все задачи выполнены!"));
         Assert.False(GameSessionStats.IsRunning);

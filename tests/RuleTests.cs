@@ -242,7 +242,7 @@ public class RuleTests
     {
         Game();
         OneSaleTasks();
-        Deposit(Crops.Take(5).ToArray());
+        Deposit(Scenes.Crops.Take(5).ToArray());
         Send();
         Do("wait 4");
         Assert.False(Pc.AllTasksCompleted || On("Все задачи выполнены!"));
@@ -335,7 +335,7 @@ public class RuleTests
         Assert.False(ComputerMenu.IsOpen || SettingsMenu.IsOpen);
         Do("press escape");
         Rect slider = EngineHost.Screen.Last(i => i.Kind == "slider").Rect;
-        EngineHost.ClickAt(slider.x + slider.width / 2, slider.center.y);
+        EngineHost.ClickAt(slider.center.x, slider.center.y);
         Assert.Equal(0.75f, Get<MoonPlayerController>("Player").MouseSensitivity, 2);
         Do("click Закрыть");
         Assert.False(SettingsMenu.IsOpen);

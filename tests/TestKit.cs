@@ -77,9 +77,7 @@ static class G
 
     public static void PriceSeeds(params ComputerMenu.Seed[] seeds) => Scenes.Set(Pc, "seeds", seeds);
 
-    public static readonly string[] Crops = { "Томат", "Нут", "Резуховидка", "Картофель", "Хлопок", "Чай" };
-
     // Each of the six tasks needs one sale.
-    public static void OneSaleTasks() => PriceSeeds(Crops.Select(c => new ComputerMenu.Seed(c, 10) { taskRequired = 1 }).ToArray());
+    public static void OneSaleTasks() => PriceSeeds(Scenes.Crops.Select(c => new ComputerMenu.Seed(c, 10) { taskRequired = 1 }).ToArray());
     public static void Send() { Tab("Задачи"); Do("click Связаться с кораблём"); }
 }
