@@ -19,7 +19,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> toDestroy = new List<Object>();
         internal static readonly Dictionary<string, Action> buildList = new Dictionary<string, Action>();
-        internal static readonly HashSet<int> prefabs = new HashSet<int>();
         internal static string pendingLoad;
         internal static int deferring, nextId, nextScene = 1, activeScene;
         internal static string activeSceneName = "";
@@ -272,7 +271,7 @@ namespace UnityEngine
 
         private static void Each(string message, Func<Behaviour, bool> when = null)
         {
-            foreach (Component c in Ordered().ToList())
+            foreach (Component c in Ordered())
                 if (c is Behaviour b && Live(c) && b.isActiveAndEnabled && (when == null || when(b)))
                     Send(c, message);
         }
@@ -446,7 +445,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => deltaTime;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
@@ -459,7 +457,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying => true;
         public static bool CanStreamedLevelBeLoaded(string sceneName) => sceneName != null && Engine.buildList.ContainsKey(sceneName);
         public static void OpenURL(string url) => EngineHost.Record("link", url);
         public static void Quit()

@@ -68,7 +68,6 @@ namespace UnityEngine
             }
         }
 
-
         // Pixels are only kept in memory, so there is nothing to upload.
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
@@ -177,9 +176,6 @@ namespace UnityEngine
         public string Text;
         public Rect Rect;     // screen rectangle
         public bool Enabled;  // GUI.enabled when it was drawn
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture,
-            "{0} \"{1}\" ({2:0.#}, {3:0.#}, {4:0.#}x{5:0.#}){6}", Kind, Text, Rect.x, Rect.y, Rect.width, Rect.height, Enabled ? "" : " disabled");
     }
 
     public static class GUIHost

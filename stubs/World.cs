@@ -63,15 +63,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            Bounds b = bounds;
-            Vector3 min = b.min, max = b.max;
-            return new Vector3(
-                Mathf.Clamp(position.x, min.x, max.x),
-                Mathf.Clamp(position.y, min.y, max.y),
-                Mathf.Clamp(position.z, min.z, max.z));
-        }
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
     }
 
     public class BoxCollider : Collider
@@ -416,7 +408,6 @@ namespace UnityEngine.AI
             hasTarget = true;
             return true;
         }
-
 
         void OnDisable() { hasTarget = false; }
 
