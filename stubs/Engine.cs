@@ -227,8 +227,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner };
-            co.stack.Push(routine);
+            var co = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(co);
             Step(co);
             return co;
@@ -237,21 +236,12 @@ namespace UnityEngine
         private static void Step(Coroutine co)
         {
             co.steppedFrame = Time.frameCount;
-            while (co.stack.Count > 0)
-            {
-                IEnumerator top = co.stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e) { Report(e); co.done = true; return; }
-                if (!more) { co.stack.Pop(); continue; }
-                object y = top.Current;
-                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                if (y is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
-                else if (y is WaitForSecondsRealtime r) co.resumeRealtime = Time.unscaledTime + r.seconds;
-                else if (y is Coroutine other) co.waitFor = other;
-                return;
-            }
-            co.done = true;
+            bool more;
+            try { more = co.routine.MoveNext(); }
+            catch (Exception e) { Report(e); co.done = true; return; }
+            if (!more) { co.done = true; return; }
+            if (co.routine.Current is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
+            else if (co.routine.Current is WaitForSecondsRealtime r) co.resumeRealtime = Time.unscaledTime + r.seconds;
         }
 
         private static void TickCoroutines()
@@ -260,10 +250,8 @@ namespace UnityEngine
             {
                 if (co.done) continue;
                 if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-                if (co.steppedFrame == Time.frameCount || Time.time < co.resumeTime || Time.unscaledTime < co.resumeRealtime
-                    || (co.waitFor != null && !co.waitFor.done)) continue;
+                if (co.steppedFrame == Time.frameCount || Time.time < co.resumeTime || Time.unscaledTime < co.resumeRealtime) continue;
                 co.resumeTime = co.resumeRealtime = -1f;
-                co.waitFor = null;
                 Step(co);
             }
             coroutines.RemoveAll(c => c.done);

@@ -94,7 +94,6 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text;
-        public GUIContent() { text = ""; }
         public GUIContent(string text) { this.text = text; }
         public static GUIContent none { get; } = new GUIContent("");
     }
@@ -233,9 +232,7 @@ namespace UnityEngine
 
         static bool Repainting => Event.current != null && Event.current.type == EventType.Repaint;
 
-        public static void Label(Rect position, string text) => Label(position, text, skin.label);
         public static void Label(Rect position, string text, GUIStyle style) => Draw("label", position, text);
-        public static void Label(Rect position, GUIContent content) => Label(position, content, skin.label);
         public static void Label(Rect position, GUIContent content, GUIStyle style) => Draw("label", position, content?.text);
 
         public static void Box(Rect position, string text) => Box(position, text, skin.box);
@@ -246,7 +243,6 @@ namespace UnityEngine
             Draw("box", position, text);
         }
 
-        public static bool Button(Rect position, string text) => Button(position, text, skin.button);
         public static bool Button(Rect position, string text, GUIStyle style)
         {
             Draw("button", position, text);
