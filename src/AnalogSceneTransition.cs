@@ -68,15 +68,8 @@ public class AnalogSceneTransition : MonoBehaviour
         float distortion = 1f - Mathf.Clamp01(elapsed / duration);
         if (distortion > 0f)
         {
-            // The seed changes about 14 times per second, so the pattern holds between steps.
-            var random = new System.Random(unchecked((int)(Time.unscaledTime * 14f)));
-            int bars = Mathf.RoundToInt(noiseBars * distortion);
-            for (int i = 0; i < bars; i++)
-            {
-                float value = (float)random.NextDouble();
-                RetroIntroComputer.Fill(new Rect(random.Next(0, 990), random.Next(0, 690), random.Next(4, 55), random.Next(1, 5)),
-                    new Color(value, value, value, noiseAlpha));
-            }
+            // Bars start inside 990x690, as in RetroIntroComputer's static.
+            RecordingOverlay.Noise(new Rect(0, 0, 990, 690), Mathf.RoundToInt(noiseBars * distortion), noiseAlpha);
             for (int y = 0; y < 700; y += 5)
             {
                 RetroIntroComputer.Fill(new Rect(0, y, 1000, 1), new Color(0f, 0f, 0f, 0.2f * distortion));

@@ -73,18 +73,7 @@ public class RecordingOverlay : MonoBehaviour
         // Random bars are only generated on Repaint, like the static in RetroIntroComputer.
         if (bars > 0 && Event.current.type == EventType.Repaint)
         {
-            // The seed changes about 14 times per second, so the pattern holds between steps.
-            var random = new System.Random(unchecked((int)(Time.unscaledTime * 14f)));
-            for (int i = 0; i < bars; i++)
-            {
-                float value = (float)random.NextDouble();
-                Rect bar = new Rect(
-                    left + (float)random.NextDouble() * width,
-                    top + (float)random.NextDouble() * height,
-                    random.Next(4, 55),
-                    random.Next(1, 5));
-                RetroIntroComputer.Fill(bar, new Color(value, value, value, maxNoiseAlpha * threat));
-            }
+            Noise(new Rect(left, top, width, height), bars, maxNoiseAlpha * threat);
         }
 
         GUI.Label(new Rect(left + width - 130f, top + 10f, 120f, 40f), "● REC", rec);
@@ -92,5 +81,24 @@ public class RecordingOverlay : MonoBehaviour
         GUI.matrix = oldMatrix;
         GUI.color = oldColor;
         GUI.contentColor = oldContent;
+    }
+
+    /// <summary>
+    /// Grey bars of static scattered over the area, drawn on Repaint. The seed changes about 14
+    /// times per second, so the pattern holds between steps.
+    /// </summary>
+    internal static void Noise(Rect area, int bars, float alpha)
+    {
+        var random = new System.Random(unchecked((int)(Time.unscaledTime * 14f)));
+        for (int i = 0; i < bars; i++)
+        {
+            float value = (float)random.NextDouble();
+            Rect bar = new Rect(
+                area.x + (float)random.NextDouble() * area.width,
+                area.y + (float)random.NextDouble() * area.height,
+                random.Next(4, 55),
+                random.Next(1, 5));
+            RetroIntroComputer.Fill(bar, new Color(value, value, value, alpha));
+        }
     }
 }
