@@ -414,23 +414,23 @@ public class PlayerInventory : MonoBehaviour
             Vector3.one * scale);
         // Virtual coordinates of the real screen's top-left corner, so the money counter hugs the
         // screen edge instead of the canvas edge.
-        float ruiX = -(Screen.width - 900.0f * scale) / (2.0f * scale);
-        float ruiY = -(Screen.height - 650.0f * scale) / (2.0f * scale);
+        float screenLeft = -(Screen.width - 900.0f * scale) / (2.0f * scale);
+        float screenTop = -(Screen.height - 650.0f * scale) / (2.0f * scale);
         if (moneyIcon != null)
         {
-            GUI.DrawTexture(new Rect(ruiX + 8.0f, ruiY + 8.0f, 42.0f, 42.0f), moneyIcon, ScaleMode.ScaleToFit, true);
+            GUI.DrawTexture(new Rect(screenLeft + 8.0f, screenTop + 8.0f, 42.0f, 42.0f), moneyIcon, ScaleMode.ScaleToFit, true);
         }
         else
         {
             GUI.color = new Color(0.08f, 0.38f, 0.18f);
-            GUI.DrawTexture(new Rect(ruiX + 8.0f, ruiY + 19.0f, 39.0f, 25.0f), Texture2D.whiteTexture);
+            GUI.DrawTexture(new Rect(screenLeft + 8.0f, screenTop + 19.0f, 39.0f, 25.0f), Texture2D.whiteTexture);
             GUI.color = new Color(0.34f, 0.82f, 0.35f);
-            GUI.DrawTexture(new Rect(ruiX + 11.0f, ruiY + 16.0f, 36.0f, 23.0f), Texture2D.whiteTexture);
+            GUI.DrawTexture(new Rect(screenLeft + 11.0f, screenTop + 16.0f, 36.0f, 23.0f), Texture2D.whiteTexture);
             GUI.color = new Color(0.86f, 0.96f, 0.58f);
-            GUI.DrawTexture(new Rect(ruiX + 25.0f, ruiY + 16.0f, 7.0f, 23.0f), Texture2D.whiteTexture);
+            GUI.DrawTexture(new Rect(screenLeft + 25.0f, screenTop + 16.0f, 7.0f, 23.0f), Texture2D.whiteTexture);
             GUI.color = Color.white;
         }
-        GUI.Label(new Rect(ruiX + 59.0f, ruiY + 4.0f, 120.0f, 50.0f), ComputerMenu.Money + " ₽", moneyStyle);
+        GUI.Label(new Rect(screenLeft + 59.0f, screenTop + 4.0f, 120.0f, 50.0f), ComputerMenu.Money + " ₽", moneyStyle);
 
         // The matrix must be restored on every exit, or other OnGUI code would draw scaled.
         if (ComputerMenu.IsOpen || SettingsMenu.IsOpen)
