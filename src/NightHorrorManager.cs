@@ -63,7 +63,7 @@ public class NightHorrorManager : MonoBehaviour
     private bool[] previousLightStates;
     private bool wasNight, wasInside, nightInitialized, expired;
     private float blackoutStarted;
-    private GameObject visibleWindowImage, chaseCreature;
+    private GameObject visibleWindowCreature, chaseCreature;
     private float windowShownAt;
     private Vector3 chaseStartPosition;
     private Quaternion chaseStartRotation;
@@ -233,14 +233,14 @@ public class NightHorrorManager : MonoBehaviour
 
     private void ShowWindowCreature()
     {
-        int count = 0; foreach (var image in windowCreatures) if (image != null) count++;
+        int count = 0; foreach (var creature in windowCreatures) if (creature != null) count++;
         if (count == 0) { Debug.LogWarning("Назначьте модели существ в Window Creatures.", this); return; }
         int pick = Random.Range(0, count);
         GameObject selected = null;
-        foreach (var image in windowCreatures)
-            if (image != null && pick-- == 0) { selected = image; break; }
+        foreach (var creature in windowCreatures)
+            if (creature != null && pick-- == 0) { selected = creature; break; }
         // Only one window creature is visible at a time; a new pick hides the previous one.
-        RemoveWindowCreature(); visibleWindowImage = selected; visibleWindowImage.SetActive(true);
+        RemoveWindowCreature(); visibleWindowCreature = selected; visibleWindowCreature.SetActive(true);
         windowShownAt = Time.time;
     }
 
@@ -248,9 +248,9 @@ public class NightHorrorManager : MonoBehaviour
     {
         // Half-second grace so the creature is not counted as noticed the instant it appears on
         // screen.
-        if (visibleWindowImage == null || Time.time - windowShownAt < 0.5f) return;
-        var renderers = visibleWindowImage.GetComponentsInChildren<Renderer>();
-        Vector3 targetPoint = visibleWindowImage.transform.position;
+        if (visibleWindowCreature == null || Time.time - windowShownAt < 0.5f) return;
+        var renderers = visibleWindowCreature.GetComponentsInChildren<Renderer>();
+        Vector3 targetPoint = visibleWindowCreature.transform.position;
         if (renderers.Length > 0)
         {
             // Aims at the centre of all child renderers combined, since the model pivot may sit at
@@ -272,7 +272,7 @@ public class NightHorrorManager : MonoBehaviour
             {
                 bool glass = false;
                 foreach (var zone in windowGlass) if (zone == hit.collider) { glass = true; break; }
-                if (glass || hit.collider.transform.IsChildOf(player) || hit.collider.transform.IsChildOf(visibleWindowImage.transform)) continue;
+                if (glass || hit.collider.transform.IsChildOf(player) || hit.collider.transform.IsChildOf(visibleWindowCreature.transform)) continue;
                 return; // путь блокируют стены или предметы
             }
         }
@@ -284,7 +284,7 @@ public class NightHorrorManager : MonoBehaviour
         RemoveWindowCreature();
     }
     private void RemoveWindowCreature()
-    { if (visibleWindowImage != null) visibleWindowImage.SetActive(false); visibleWindowImage = null; }
+    { if (visibleWindowCreature != null) visibleWindowCreature.SetActive(false); visibleWindowCreature = null; }
 
     private void StartChase()
     {
