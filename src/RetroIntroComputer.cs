@@ -143,11 +143,11 @@ public class RetroIntroComputer : MonoBehaviour
         float x = screenArea.x * Screen.width, y = screenArea.y * Screen.height;
         // The 1-pixel floor keeps the scale from reaching zero when the area has no width or
         // height.
-        float asx = Mathf.Max(1, screenArea.width * Screen.width), asy = Mathf.Max(1, screenArea.height * Screen.height);
+        float areaWidth = Mathf.Max(1, screenArea.width * Screen.width), areaHeight = Mathf.Max(1, screenArea.height * Screen.height);
         // Everything below is laid out on a fixed 1000×700 canvas stretched into screenArea. For
         // example, at 1920×1080 with the default area, the origin is (192, 86.4) and the scale is
         // 1536/1000 = 1.536 by 907.2/700 = 1.296.
-        GUI.matrix = Matrix4x4.TRS(new Vector3(x, y, 0), Quaternion.identity, new Vector3(asx / 1000f, asy / 700f, 1));
+        GUI.matrix = Matrix4x4.TRS(new Vector3(x, y, 0), Quaternion.identity, new Vector3(areaWidth / 1000f, areaHeight / 700f, 1));
         GUI.BeginGroup(new Rect(0, 0, 1000, 700));
 
         Fill(new Rect(0, 0, 1000, 700), new Color(.23f, .55f, .76f));
@@ -207,11 +207,11 @@ public class RetroIntroComputer : MonoBehaviour
         // Only the first opening enforces the delay. Once the letter has been closed, it can be
         // closed again immediately.
         bool canClose = hasClosedLetter || Time.unscaledTime - letterOpenedAt >= Mathf.Max(0, firstCloseDelay);
-        bool enabled = GUI.enabled;
-        GUI.enabled = enabled && canClose;
+        bool canUse = GUI.enabled;
+        GUI.enabled = canUse && canClose;
         if (GUI.Button(new Rect(850, 66, 37, 32), "×", close))
         { sound.Stop(); Click(); letterOpen = false; hasClosedLetter = true; }
-        GUI.enabled = enabled;
+        GUI.enabled = canUse;
 
         Fill(new Rect(126, 112, 758, 440), Color.white);
         // The coloured scrollbar styles stand in for the skin's while the scroll view is drawn;
