@@ -128,15 +128,15 @@ public class LunarTutorial : MonoBehaviour
         InitStyles();
 
         Matrix4x4 prevMatrix = GUI.matrix;
-        Color prevBg = GUI.color;
+        Color prevColor = GUI.color;
         Color prevContent = GUI.contentColor;
-        // The layout is authored on a 900x650 canvas. k fits it to the screen and the offset
-        // centres it; on 1800x1300, k = 2 and the offset is 0.
-        float k = Mathf.Min(Screen.width / 900f, Screen.height / 650f);
+        // The layout is authored on a 900x650 canvas. The scale fits it to the screen and the
+        // offset centres it; on 1800x1300, the scale is 2 and the offset is 0.
+        float scale = Mathf.Min(Screen.width / 900f, Screen.height / 650f);
         GUI.matrix = Matrix4x4.TRS(
-            new Vector3((Screen.width - 900f * k) / 2f, (Screen.height - 650f * k) / 2f, 0),
+            new Vector3((Screen.width - 900f * scale) / 2f, (Screen.height - 650f * scale) / 2f, 0),
             Quaternion.identity,
-            Vector3.one * k);
+            Vector3.one * scale);
         GUI.color = Color.white;
         GUI.contentColor = Color.white;
 
@@ -159,7 +159,7 @@ public class LunarTutorial : MonoBehaviour
         }
         // GUI state is restored so other OnGUI code isn't drawn scaled or tinted.
         GUI.matrix = prevMatrix;
-        GUI.color = prevBg;
+        GUI.color = prevColor;
         GUI.contentColor = prevContent;
     }
 

@@ -141,11 +141,11 @@ public class SettingsMenu : MonoBehaviour
         Color prevColor = GUI.color;
         Color prevContent = GUI.contentColor;
         // The layout is authored on a 900x650 canvas, scaled evenly and centred.
-        float k = Mathf.Min(Screen.width / 900f, Screen.height / 650f);
+        float scale = Mathf.Min(Screen.width / 900f, Screen.height / 650f);
         GUI.matrix = Matrix4x4.TRS(
-            new Vector3((Screen.width - 900f * k) / 2f, (Screen.height - 650f * k) / 2f, 0f),
+            new Vector3((Screen.width - 900f * scale) / 2f, (Screen.height - 650f * scale) / 2f, 0f),
             Quaternion.identity,
-            Vector3.one * k);
+            Vector3.one * scale);
         GUI.color = Color.white;
         GUI.contentColor = Color.white;
 
