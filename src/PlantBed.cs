@@ -75,12 +75,12 @@ public class PlantBed : MonoBehaviour
 
                 for (int part = 0; part < count; part++)
                 {
-                    Transform requiredTransform = p.growChildrenSeparately && root.childCount > 0
+                    Transform partTransform = p.growChildrenSeparately && root.childCount > 0
                         ? root.GetChild(part)
                         : root;
 
-                    p.growthParts[i][part] = requiredTransform;
-                    p.partScales[i][part] = requiredTransform.localScale;
+                    p.growthParts[i][part] = partTransform;
+                    p.partScales[i][part] = partTransform.localScale;
                 }
                 o.SetActive(false);
             }
