@@ -9,7 +9,7 @@ public class PlayerInteraction : MonoBehaviour
     [Header("Шрифт подсказок")]
     [SerializeField] private Font promptFont;
 
-    private PlantBed target;
+    private PlantBed bed;
     private ComputerMenu computer;
     private SeedPackage package;
     private HarvestBox harvestBox;
@@ -37,7 +37,7 @@ public class PlayerInteraction : MonoBehaviour
     {
         // Targets are cleared every frame, so OnGUI never shows a prompt for an object from an
         // earlier frame or while a menu is open.
-        target = null;
+        bed = null;
         computer = null;
         package = null;
         harvestBox = null;
@@ -47,14 +47,14 @@ public class PlayerInteraction : MonoBehaviour
             return;
         // The mask leaves out layer 2, the built-in Ignore Raycast layer, and triggers count as
         // hits, so trigger-only interactables can be aimed at.
-        if (Physics.Raycast(playerCamera.transform.position, playerCamera.transform.forward, out RaycastHit h, distance, ~(1 << 2), QueryTriggerInteraction.Collide))
+        if (Physics.Raycast(playerCamera.transform.position, playerCamera.transform.forward, out RaycastHit hit, distance, ~(1 << 2), QueryTriggerInteraction.Collide))
         {
-            repairStation = h.collider.GetComponentInParent<PowerRepairStation>();
-            door = h.collider.GetComponentInParent<AirlockDoor>();
-            harvestBox = h.collider.GetComponentInParent<HarvestBox>();
-            package = h.collider.GetComponentInParent<SeedPackage>();
-            computer = h.collider.GetComponentInParent<ComputerMenu>();
-            target = h.collider.GetComponentInParent<PlantBed>();
+            repairStation = hit.collider.GetComponentInParent<PowerRepairStation>();
+            door = hit.collider.GetComponentInParent<AirlockDoor>();
+            harvestBox = hit.collider.GetComponentInParent<HarvestBox>();
+            package = hit.collider.GetComponentInParent<SeedPackage>();
+            computer = hit.collider.GetComponentInParent<ComputerMenu>();
+            bed = hit.collider.GetComponentInParent<PlantBed>();
         }
         bool pressed = false;
         if (Keyboard.current != null)
@@ -73,8 +73,8 @@ public class PlayerInteraction : MonoBehaviour
                 PlayerInventory.Instance.TryPickup(package);
             else if (computer != null)
                 computer.Open();
-            else if (target != null)
-                target.Interact();
+            else if (bed != null)
+                bed.Interact();
         }
     }
     private void OnGUI()
@@ -97,18 +97,18 @@ public class PlayerInteraction : MonoBehaviour
         labelStyle.onActive.textColor = Color.white;
         labelStyle.onFocused.textColor = Color.white;
         bool needsPower = repairStation != null && NightHorrorManager.Instance != null && NightHorrorManager.Instance.PowerOff;
-        float s = Mathf.Min(Screen.width / 1920f, Screen.height / 1080f);
+        float scale = Mathf.Min(Screen.width / 1920f, Screen.height / 1080f);
         // The crosshair changes to "E" only while a repair station is targeted and the power is
         // off.
-        GUI.Label(new Rect(Screen.width / 2f - 20*s, Screen.height / 2f - 20*s, 40*s, 40*s), needsPower ? "E" : "+", labelStyle);
+        GUI.Label(new Rect(Screen.width / 2f - 20 * scale, Screen.height / 2f - 20 * scale, 40 * scale, 40 * scale), needsPower ? "E" : "+", labelStyle);
         string prompt = "";
         if (repairStation != null) prompt = repairStation.GetPrompt();
         else if (door != null) prompt = door.GetPrompt();
         else if (harvestBox != null) prompt = harvestBox.GetPrompt(); else if (package != null) prompt = $"E — взять: {package.ItemName}";
         else if (computer != null) prompt = "E — компьютер";
-        else if (target != null) prompt = target.GetPrompt();
+        else if (bed != null) prompt = bed.GetPrompt();
         if (!string.IsNullOrEmpty(prompt))
-            GUI.Label(new Rect(Screen.width / 2f - 300 * s, Screen.height / 2f + 25 * s, 600 * s, 80 * s), prompt, labelStyle);
+            GUI.Label(new Rect(Screen.width / 2f - 300 * scale, Screen.height / 2f + 25 * scale, 600 * scale, 80 * scale), prompt, labelStyle);
         // GUI colour and matrix are put back so that later OnGUI calls in the same frame are not
         // affected by the white settings above.
         GUI.matrix = oldMatrix; GUI.color = oldColor; GUI.contentColor = oldContentColor;
