@@ -71,22 +71,22 @@ public static class ProceduralCreature
         Transform root,
         PrimitiveType type,
         string name,
-        Vector3 p,
-        Vector3 s,
-        Material mat)
+        Vector3 position,
+        Vector3 scale,
+        Material material)
     {
-        GameObject g = GameObject.CreatePrimitive(type);
-        g.name = name;
-        g.transform.SetParent(root, false);
-        g.transform.localPosition = p;
-        g.transform.localScale = s;
+        GameObject part = GameObject.CreatePrimitive(type);
+        part.name = name;
+        part.transform.SetParent(root, false);
+        part.transform.localPosition = position;
+        part.transform.localScale = scale;
 
-        Renderer renderer = g.GetComponent<Renderer>();
+        Renderer renderer = part.GetComponent<Renderer>();
         // sharedMaterial assigns the given material without Unity making a per-renderer copy that
         // would escape cleanup.
-        renderer.sharedMaterial = mat;
+        renderer.sharedMaterial = material;
 
-        Collider collider = g.GetComponent<Collider>();
+        Collider collider = part.GetComponent<Collider>();
 
         if (collider != null)
         {
