@@ -390,10 +390,10 @@ public class ComputerMenu : MonoBehaviour
             GUI.color = Color.white;
             if (u.level < priceCount)
                 GUI.Label(new Rect(cardX + 10f, 410f, 180f, 45f), "Рост ускорится на 3 секунды", smallText);
-            string cap = u.level >= priceCount ? "МАКСИМУМ" : "Купить " + u.prices[u.level] + " ₽";
+            string caption = u.level >= priceCount ? "МАКСИМУМ" : "Купить " + u.prices[u.level] + " ₽";
             // The level check comes after the click, so pressing the MAXIMUM button only plays a
             // sound.
-            if (SoundButton(new Rect(cardX + 12f, 465f, 176f, 42f), cap, button) && u.level < priceCount)
+            if (SoundButton(new Rect(cardX + 12f, 465f, 176f, 42f), caption, button) && u.level < priceCount)
             {
                 int price = Mathf.Max(0, u.prices[u.level]);
                 if (Money >= price)
