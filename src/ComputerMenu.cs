@@ -512,7 +512,7 @@ public class ComputerMenu : MonoBehaviour
         }
         // Rejects a payout that would push Money past int.MaxValue; the cast to int below relies
         // on this check. Example: Money 2,147,483,000 leaves room for only 647.
-        if (payout > (long)(int.MaxValue - Money))
+        if (payout > int.MaxValue - Money)
         {
             statusMessage = "Сумма превышает допустимый баланс";
             return;
