@@ -53,7 +53,7 @@ public class PlayerInventory : MonoBehaviour
     private GUIStyle slotStyle;
     private GUIStyle moneyStyle;
     private GUIStyle hint;
-    private Texture2D blue, dark, gold;
+    private Texture2D blue, dark, lightBlue;
     private Texture2D slotBlue, slotDark, slotSelected;
     private Texture2D moneyBlue, moneyDark;
 
@@ -81,7 +81,7 @@ public class PlayerInventory : MonoBehaviour
         // them on scene reloads.
         if (blue != null) Destroy(blue);
         if (dark != null) Destroy(dark);
-        if (gold != null) Destroy(gold);
+        if (lightBlue != null) Destroy(lightBlue);
         if (slotBlue != null) Destroy(slotBlue);
         if (slotDark != null) Destroy(slotDark);
         if (slotSelected != null) Destroy(slotSelected);
@@ -370,7 +370,7 @@ public class PlayerInventory : MonoBehaviour
 
         blue = Solid(new Color(0.2f, 0.55f, 0.78f));
         dark = Solid(new Color(0.08f, 0.15f, 0.23f));
-        gold = Solid(new Color(0.35f, 0.85f, 1.0f));
+        lightBlue = Solid(new Color(0.35f, 0.85f, 1.0f));
         slotDark = Rounded(96, 96, 21.0f, new Color(0.04f, 0.08f, 0.14f));
         slotBlue = Rounded(96, 96, 19.0f, new Color(0.22f, 0.64f, 0.87f));
         slotSelected = Rounded(96, 96, 23.0f, new Color(0.42f, 0.88f, 1.0f));
