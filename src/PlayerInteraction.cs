@@ -47,7 +47,7 @@ public class PlayerInteraction : MonoBehaviour
             return;
         // The mask leaves out layer 2, the built-in Ignore Raycast layer, and triggers count as
         // hits, so trigger-only interactables can be aimed at.
-        if (Physics.Raycast(playerCamera.transform.position, playerCamera.transform.forward, out RaycastHit hit, distance, ~(1 << 2), QueryTriggerInteraction.Collide))
+        if (Physics.Raycast(playerCamera.transform.position, playerCamera.transform.forward, out RaycastHit hit, distance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Collide))
         {
             repairStation = hit.collider.GetComponentInParent<PowerRepairStation>();
             door = hit.collider.GetComponentInParent<AirlockDoor>();
